@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+using System.ServiceModel;
+using System.ServiceModel.Description;
+using System.Xml;
+
+namespace KactusDiscovery
+{
+    /// <summary>
+    /// Opens a new session channel of the contract T to the application server. valueA is the
+    /// server's host name and valueB its TCP port; the endpoint is named after the contract.
+    /// </summary>
+    public class ServiceWrapper<T>
+    {
+        private T channel;
+
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
+            KnownTypesBehavior.Apply(factory.Endpoint.Contract);
+            channel = factory.CreateChannel();
+        }
+
+        public T Channel
+        {
+            get { return channel; }
+        }
+    }
+
+    /// <summary>
+    /// Mono's serializer of a synchronous operation ignores the types declared with
+    /// ServiceKnownType, so an object[] inside an object argument or result fails. This behaviour
+    /// takes the place of the default one and hands the operation's known types to its serializer.
+    /// </summary>
+    public class KnownTypesBehavior : DataContractSerializerOperationBehavior
+    {
+        private OperationDescription operation;
+
+        public KnownTypesBehavior(OperationDescription operation) : base(operation)
+        {
+            this.operation = operation;
+        }
+
+        public static void Apply(ContractDescription contract)
+        {
+            foreach (OperationDescription operation in contract.Operations)
+            {
+                operation.Behaviors.Remove<DataContractSerializerOperationBehavior>();
+                operation.Behaviors.Add(new KnownTypesBehavior(operation));
+            }
+        }
+
+        public override XmlObjectSerializer CreateSerializer(Type type, string name, string ns, IList<Type> knownTypes)
+        {
+            return base.CreateSerializer(type, name, ns, WithDeclared(knownTypes));
+        }
+
+        public override XmlObjectSerializer CreateSerializer(Type type, XmlDictionaryString name, XmlDictionaryString ns, IList<Type> knownTypes)
+        {
+            return base.CreateSerializer(type, name, ns, WithDeclared(knownTypes));
+        }
+
+        private IList<Type> WithDeclared(IList<Type> knownTypes)
+        {
+            List<Type> types = new List<Type>(knownTypes);
+            types.AddRange(operation.KnownTypes);
+            return types;
+        }
+    }
+}
