@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.ServiceModel.Description;
-using System.Xml;
 
 namespace KactusDiscovery
 {
@@ -54,19 +53,9 @@ namespace KactusDiscovery
 
         public override XmlObjectSerializer CreateSerializer(Type type, string name, string ns, IList<Type> knownTypes)
         {
-            return base.CreateSerializer(type, name, ns, WithDeclared(knownTypes));
-        }
-
-        public override XmlObjectSerializer CreateSerializer(Type type, XmlDictionaryString name, XmlDictionaryString ns, IList<Type> knownTypes)
-        {
-            return base.CreateSerializer(type, name, ns, WithDeclared(knownTypes));
-        }
-
-        private IList<Type> WithDeclared(IList<Type> knownTypes)
-        {
             List<Type> types = new List<Type>(knownTypes);
             types.AddRange(operation.KnownTypes);
-            return types;
+            return base.CreateSerializer(type, name, ns, types);
         }
     }
 }
