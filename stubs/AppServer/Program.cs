@@ -36,6 +36,9 @@ namespace AppServer
             ServiceEndpoint endpoint = host.AddServiceEndpoint(typeof(IKNmRecotWCF), new NetTcpBinding(SecurityMode.None),
                 "net.tcp://localhost:" + args[0] + "/IKNmRecotWCF");
             KnownTypesBehavior.Apply(endpoint.Contract);
+            // Mono's net.tcp listener stops accepting at the lower of these two limits (10 by default),
+            // and the tests keep more sessions open than that.
+            host.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentSessions = 1000, MaxConcurrentCalls = 1000 });
             host.Open();
             Console.WriteLine("Servidor escuchando en " + endpoint.Address);
             Thread.Sleep(Timeout.Infinite);
