@@ -41,6 +41,12 @@ namespace KNmRecotBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+            {
+                // After a lost connection the old channel may still say Opened, and Close would
+                // wait on it, so it is aborted.
+                ((System.ServiceModel.IClientChannel)com).Abort();
+            }
             // Each call opens a new channel. The contract requires a session, so logging in again
             // must happen on this channel before data calls.
             com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmRecotWCF>(valueA, valueB).Channel;

@@ -1,4 +1,6 @@
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
 using Xunit;
 
 namespace KNmRecotBD.Tests
@@ -20,10 +22,12 @@ namespace KNmRecotBD.Tests
         {
             KNmRecot registros = servidor.Conectar(), cambios = servidor.Conectar(), sql = servidor.Conectar();
             KNmRecot nombres = servidor.Conectar(), fecha = servidor.Conectar();
+            ICommunicationObject anterior = (ICommunicationObject)typeof(KNmRecot).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(registros);
             servidor.Reiniciar("ana=clave");
             int filas;
             object parametros = "";
             Assert.Equal(new object[0], registros.AS_GetRecords("programas", -1, out filas, 0, "", ref parametros, ref owner));
+            Assert.Equal(CommunicationState.Closed, anterior.State);
             int errores;
             Assert.Equal(System.DBNull.Value, cambios.AS_ApplyUpdates("programas", new object[] { new object[] { "P1", "/p1" } }, 0, out errores, ref owner));
             object datos;
