@@ -14,7 +14,7 @@ namespace KNmRecotBD
     [ComVisible(true), Guid("832DECD8-9F36-4271-8C28-9DEE673A1F42")]
     public interface IKNmRecot
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string servidor, string puerto);
         Int32 ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         Int32 Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

@@ -15,8 +15,8 @@ namespace KNmRecotBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         public KNmRecot()
         {
@@ -31,16 +31,16 @@ namespace KNmRecotBD
         /// </summary>
         void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
             }
         }
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string puerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = servidor;
+            g_puerto = puerto;
             if (com != null)
             {
                 // After a lost connection the old channel may still say Opened, and Close would
@@ -49,7 +49,7 @@ namespace KNmRecotBD
             }
             // Each call opens a new channel. The contract requires a session, so logging in again
             // must happen on this channel before data calls.
-            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmRecotWCF>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmRecotWCF>(servidor, puerto).Channel;
 
         }
         public Object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)

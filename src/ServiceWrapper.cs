@@ -7,17 +7,17 @@ using System.ServiceModel.Description;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Opens a new session channel of the contract T to the application server. valueA is the
-    /// server's host name and valueB its TCP port; the endpoint is named after the contract.
+    /// Opens a new session channel of the contract T to the application server. servidor is the
+    /// server's host name and puerto its TCP port; the endpoint is named after the contract.
     /// </summary>
     public class ServiceWrapper<T>
     {
         private T channel;
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string servidor, string puerto)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
+                new EndpointAddress("net.tcp://" + servidor + ":" + puerto + "/" + typeof(T).Name));
             KnownTypesBehavior.Apply(factory.Endpoint.Contract);
             channel = factory.CreateChannel();
         }
