@@ -465,8 +465,7 @@ namespace KNmRecotBD
             try
             {
                 object[] DATAIN =(object[]) pDataIN;
-                int SALIDA= com.GenerarRMT(DATAIN);
-                return SALIDA;
+                return com.GenerarRMT(DATAIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
